@@ -47,6 +47,8 @@ namespace BraviNia.UnityPlugins
 				// rebuilt only when the requested colour differs.
 				Color currColor = ((Texture2D)overlayImage.material.mainTexture).GetPixel ( 0, 0 );
 				if( !currColor.Equals ( color ) ) {
+					Destroy ( overlayImage.sprite );
+					Destroy ( overlayImage.material.mainTexture );
 					var bgTex = new Texture2D ( 1, 1 );
 					bgTex.SetPixel ( 0, 0, color );
 					bgTex.Apply ();

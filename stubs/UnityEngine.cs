@@ -17,6 +17,7 @@ namespace UnityEngine
 		internal static List<GameObject> live = new List<GameObject> ();
 
 		public HideFlags hideFlags;
+		bool destroyed;
 
 		public static Object FindObjectOfType( Type type )
 		{
@@ -26,6 +27,22 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad( Object target )
 		{
 			( ( target as Component )?.gameObject ?? (GameObject)target ).kept = true;
+		}
+
+		public static void Destroy( Object obj )
+		{
+			obj.destroyed = true;
+		}
+
+		/// <summary>As in the engine, a destroyed object compares equal to null.</summary>
+		public static bool operator ==( Object a, Object b )
+		{
+			return a is null || a.destroyed ? b is null || b.destroyed : ReferenceEquals ( a, b );
+		}
+
+		public static bool operator !=( Object a, Object b )
+		{
+			return !( a == b );
 		}
 	}
 
@@ -134,7 +151,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Texture
+	public class Texture : Object
 	{
 		public int width { get; protected set; }
 		public int height { get; protected set; }
@@ -172,7 +189,7 @@ namespace UnityEngine
 		public Texture mainTexture;
 	}
 
-	public class Sprite
+	public class Sprite : Object
 	{
 		public static Sprite Create( Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit )
 		{

@@ -146,12 +146,14 @@ public class FadeSceneTransitionTests
 		FadeSceneTransition.FadeOut ( 0f, red, null );
 		var overlay = Overlay;
 		var texture = overlay.material.mainTexture;
+		var sprite = overlay.sprite;
 		FadeSceneTransition.FadeIn ( 0f, red, null );
 		Assert.Same ( overlay, Overlay );
 		Assert.Same ( texture, overlay.material.mainTexture );
 		FadeSceneTransition.FadeOut ( 0f, Color.white, null );
 		Assert.Same ( overlay, Overlay );
 		Assert.NotSame ( texture, overlay.material.mainTexture );
+		Assert.True ( texture == null && sprite == null );
 		Assert.Equal ( Color.white, Pixel );
 	}
 
