@@ -30,15 +30,15 @@ namespace BraviNia.UnityPlugins
 		}
 
 		/// <summary>
-		/// The inout flag set to true fades out (alpha 0 to 1); set to false, it fades in (alpha 1
+		/// With fadeOut set to true, it fades out (alpha 0 to 1); set to false, it fades in (alpha 1
 		/// to 0). The completion callback runs one frame after the final alpha is applied.
 		/// </summary>
-		IEnumerator Fade( float duration, Color color, bool inout, Action completion )
+		IEnumerator Fade( float duration, Color color, bool fadeOut, Action completion )
 		{
 			float t = 0f;
 
-			int from = inout ? 0 : 1;
-			int to = inout ? 1 : 0;
+			int from = fadeOut ? 0 : 1;
+			int to = fadeOut ? 1 : 0;
 
 			if( overlayImage == null ) {
 				SetupOverlay ( color );
@@ -79,7 +79,7 @@ namespace BraviNia.UnityPlugins
 			overlayImage.canvasRenderer.SetAlpha ( to );
 			// After a fade out, the screen stays covered and input stays blocked. After a fade in,
 			// both are released.
-			overlayImage.gameObject.GetComponent<CanvasGroup>().blocksRaycasts = inout;
+			overlayImage.gameObject.GetComponent<CanvasGroup>().blocksRaycasts = fadeOut;
 
 			yield return new WaitForEndOfFrame ();
 
