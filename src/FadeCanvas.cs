@@ -98,10 +98,10 @@ namespace BraviNia.UnityPlugins
 			overlayTex.SetPixel ( 0, 0, color );
 			overlayTex.Apply ();
 
-			var overlayGameO = new GameObject ( "overlay" );
+			var overlayGameObject = new GameObject ( "overlay" );
 			var overlayRect = new Rect ( 0, 0, overlayTex.width, overlayTex.height );
 			var overlaySprite = Sprite.Create ( overlayTex, overlayRect, new Vector2 ( 0.5f, 0.5f ), 1f );
-			overlayImage = overlayGameO.AddComponent<Image> ();
+			overlayImage = overlayGameObject.AddComponent<Image> ();
 			overlayImage.material.mainTexture = overlayTex;
 			overlayImage.sprite = overlaySprite;
 			// The tint is white so the texture colour shows unchanged. Visibility is driven only
@@ -111,10 +111,10 @@ namespace BraviNia.UnityPlugins
 			var camera = Camera.main;
 			int screenWidth = camera.pixelWidth;
 			int screenHeight = camera.pixelHeight;
-			overlayGameO.transform.localScale = new Vector3 ( screenWidth, screenHeight, 1 );
-			overlayGameO.transform.SetParent ( GetComponent<Canvas> ().transform, false );
-			overlayGameO.transform.SetAsLastSibling ();
-			var group = overlayGameO.AddComponent<CanvasGroup> ();
+			overlayGameObject.transform.localScale = new Vector3 ( screenWidth, screenHeight, 1 );
+			overlayGameObject.transform.SetParent ( GetComponent<Canvas> ().transform, false );
+			overlayGameObject.transform.SetAsLastSibling ();
+			var group = overlayGameObject.AddComponent<CanvasGroup> ();
 			group.blocksRaycasts = false;
 		}
 	}
