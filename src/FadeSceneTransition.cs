@@ -85,15 +85,15 @@ namespace BraviNia.UnityPlugins
 		/// </summary>
 		internal static FadeCanvas GetFadeCanvas()
 		{
-			var overlay = (FadeCanvas)UnityEngine.Object.FindObjectOfType ( typeof( FadeCanvas ) );
+			var fadeCanvas = (FadeCanvas)UnityEngine.Object.FindObjectOfType ( typeof( FadeCanvas ) );
 
-			if( overlay == null ) {
+			if( fadeCanvas == null ) {
 				var canvasGameObject = SetupCanvas ();
 				canvasGameObject.hideFlags = HideFlags.HideInHierarchy;
-				overlay = canvasGameObject.GetComponent<FadeCanvas> ();
+				fadeCanvas = canvasGameObject.GetComponent<FadeCanvas> ();
 			}
 
-			return overlay;
+			return fadeCanvas;
 		}
 
 		internal static void SetFadeState( float duration, Color color, Action completion )
